@@ -170,7 +170,7 @@ namespace DbObjer
 		public string ReplaceFKeys(string source)
 		{
 			Match m;
-			RegexOptions rpt = RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture;
+			RegexOptions rpt = RegexOptions.IgnoreCase;
 			// The first bracketed part after FOREIGNKEYS becomes the per-key template and the
 			// second the separator between keys; the trailing text is always empty. Substring(1,
 			// Length - 2) strips the enclosing angle brackets.
@@ -311,7 +311,7 @@ namespace DbObjer
 		public string ReplaceIndexMath(string source, int iField, int iFKField)
 		{
 			Match m;
-			RegexOptions rpt = RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture;
+			RegexOptions rpt = RegexOptions.IgnoreCase;
 			// Matches tokens like [FIELDINDEXMATH,10,2]. Substring(1, Length - 1) drops the
 			// leading comma. For field 3 this gives 10 + 3 * 2 = 16. A non-numeric part makes
 			// Convert.ToInt32 throw.
@@ -373,7 +373,7 @@ namespace DbObjer
 		public string ReplaceFields(string source)
 		{
 			Match m;
-			RegexOptions rpt = RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture;
+			RegexOptions rpt = RegexOptions.IgnoreCase;
 			// The four bracketed parts are includePK, includeFK, the per-field template and the
 			// separator, in that order. The trailing text passed on is always empty.
 			Regex r = new Regex(@"<\*FIELDS(<[^<>]*>){4}>", rpt);
@@ -421,7 +421,7 @@ namespace DbObjer
 				// matches, so bFK false leaves nothing but the PK, if it is included.
 				if (j != _pkID || bPK)
 				{
-					if (bFK ||
+					if (bFK || j == _pkID ||
 						!Regex.IsMatch(_fNames[j], _fkDetectRegex))
 					{
 						string replaced = ReplaceField(j, srcField);
