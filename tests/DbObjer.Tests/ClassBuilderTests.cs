@@ -5,7 +5,7 @@ using Xunit;
 
 public class ClassBuilderTests
 {
-	const int Int = (int)SqlDataType.Int, NVarChar = (int)SqlDataType.NVarChar, Money = (int)SqlDataType.Money;
+	const int Int = (int)SqlDataType.Int, NVarChar = (int)SqlDataType.NVarChar;
 
 	static readonly string[] OrderFields = { "OrderID", "Item", "CustomerID", "Qty" };
 	static readonly int[] OrderTypes = { Int, NVarChar, Int, Int };
