@@ -566,10 +566,12 @@ namespace DbObjer
 				data = ReplaceStatic(data);
 				// ASCII encoding turns any non-ASCII character from the template or the names into
 				// '?'.
-				StreamWriter sw = new StreamWriter(destinationFile, false, System.Text.Encoding.ASCII);
-				sw.Write(data);
-				sw.Flush();
-				sw.Close();
+				// using closes the file also when writing or flushing fails.
+				using (StreamWriter sw = new StreamWriter(destinationFile, false, System.Text.Encoding.ASCII))
+				{
+					sw.Write(data);
+					sw.Flush();
+				}
 				return true;
 			}
 			catch {return false;}

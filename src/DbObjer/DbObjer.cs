@@ -167,15 +167,15 @@ namespace DbObjer
             try
             {
                 IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForAssembly();
-                IsolatedStorageFileStream isoFileStream = new IsolatedStorageFileStream("DbObjerSettings.xml", FileMode.Open, FileAccess.Read, isoFile);
-
                 Settings temp = new Settings();
-                SoapFormatter soapFormatter = new SoapFormatter();
-                // The freshly constructed instance is discarded here; only the deserialized object
-                // is kept.
-                temp = (Settings)(soapFormatter.Deserialize(isoFileStream));
-
-                isoFileStream.Close();
+                // using closes the file also when a damaged file makes Deserialize throw.
+                using (IsolatedStorageFileStream isoFileStream = new IsolatedStorageFileStream("DbObjerSettings.xml", FileMode.Open, FileAccess.Read, isoFile))
+                {
+                    SoapFormatter soapFormatter = new SoapFormatter();
+                    // The freshly constructed instance is discarded here; only the deserialized
+                    // object is kept.
+                    temp = (Settings)(soapFormatter.Deserialize(isoFileStream));
+                }
 
                 // Global is replaced only after deserialization has fully succeeded, so a partial
                 // read never leaves it half-filled.
@@ -281,7 +281,14 @@ namespace DbObjer
                     frameworkTypeLongName = "System.Guid";
                     dbType = DbType.Guid;
                     frameworkType = "Guid";
-                    convert = "(Guid)";
+                    if (lang == Language.VBasic)
+                    {
+                        convert = "";
+                    }
+                    else
+                    {
+                        convert = "(Guid)";
+                    }
                     // A new Guid each time for initialisation, but Guid.Empty as the empty marker,
                     // so a fresh object does not look empty.
                     initValue = "Guid.NewGuid()";
@@ -370,7 +377,7 @@ namespace DbObjer
                     }
                     else
                     {
-                        frameworkTypeKeyword = "single";
+                        frameworkTypeKeyword = "float";
                     }
                     frameworkTypeDescriptor = "Single";
                     frameworkTypeLongName = "System.Single";
@@ -408,7 +415,7 @@ namespace DbObjer
                     frameworkTypeKeyword = "DateTime";
                     frameworkTypeDescriptor = "DateTime";
                     frameworkTypeLongName = "System.DateTime";
-                    dbType = DbType.Date;
+                    dbType = DbType.DateTime;
                     frameworkType = "DateTime";
                     convert = "Convert.ToDateTime";
                     initValue = "DateTime.Now";
@@ -501,25 +508,23 @@ namespace DbObjer
                     dbnullValue = "Decimal.MinValue";
                     break;
                 case (int)SqlDataType.Numeric:
-                    // Numeric is emitted as a 32-bit int, not decimal, so values with a fractional
-                    // part or larger than Int32 range will not fit the generated type.
-                    sqlDbType = SqlDbType.Int;
+                    sqlDbType = SqlDbType.Decimal;
                     if (lang != Language.CSharp)
                     {
-                        frameworkTypeKeyword = "Integer";
+                        frameworkTypeKeyword = "Decimal";
                     }
                     else
                     {
-                        frameworkTypeKeyword = "int";
+                        frameworkTypeKeyword = "decimal";
                     }
-                    frameworkTypeDescriptor = "Int";
-                    frameworkTypeLongName = "System.Int32";
-                    dbType = DbType.VarNumeric;
-                    frameworkType = "Int32";
-                    convert = "Convert.ToInt32";
+                    frameworkTypeDescriptor = "Decimal";
+                    frameworkTypeLongName = "System.Decimal";
+                    dbType = DbType.Decimal;
+                    frameworkType = "Decimal";
+                    convert = "Convert.ToDecimal";
                     initValue = "0";
                     emptyValue = "0";
-                    dbnullValue = "Int32.MinValue";
+                    dbnullValue = "Decimal.MinValue";
                     break;
                 case (int)SqlDataType.SmallMoney:
                     // SmallMoney is generated as Double, while Money is generated as Decimal.
@@ -636,7 +641,7 @@ namespace DbObjer
                     sqlDbType = SqlDbType.Timestamp;
                     // TimeStamp keeps the object framework type and null values; only the SQL and
                     // Db type names change.
-                    dbType = DbType.Time;
+                    dbType = DbType.Binary;
                     break;
                 case (int)SqlDataType.NVarChar:
                     sqlDbType = SqlDbType.NVarChar;

@@ -15,6 +15,15 @@ public class UtilitiesTests
 		Assert.Equal("Integer", Utilities.getFromSqlValue((int)SqlDataType.Int, Language.VBasic, TypeReplacementFormat.fmtFrameworkTypeKeyword));
 		Assert.Equal("Byte()", Utilities.getFromSqlValue((int)SqlDataType.Image, Language.VBasic, TypeReplacementFormat.fmtFrameworkType));
 		Assert.Equal("Nothing", Utilities.getFromSqlValue(0, Language.VBasic, TypeReplacementFormat.fmtInitValue));
+
+		// Each type gets the parameter type, keyword and conversion that keep its values.
+		Assert.Equal("DateTime", Utilities.getFromSqlValue((int)SqlDataType.DateTime, Language.CSharp, TypeReplacementFormat.fmtDbType));
+		Assert.Equal("Binary", Utilities.getFromSqlValue((int)SqlDataType.TimeStamp, Language.CSharp, TypeReplacementFormat.fmtDbType));
+		Assert.Equal("float", Utilities.getFromSqlValue((int)SqlDataType.Real, Language.CSharp, TypeReplacementFormat.fmtFrameworkTypeKeyword));
+		Assert.Equal("", Utilities.getFromSqlValue((int)SqlDataType.UniqueIdentifier, Language.VBasic, TypeReplacementFormat.fmtConvertValue));
+		Assert.Equal("(Guid)", Utilities.getFromSqlValue((int)SqlDataType.UniqueIdentifier, Language.CSharp, TypeReplacementFormat.fmtConvertValue));
+		Assert.Equal("Convert.ToDecimal", Utilities.getFromSqlValue((int)SqlDataType.Numeric, Language.CSharp, TypeReplacementFormat.fmtConvertValue));
+		Assert.Equal("Decimal", Utilities.getFromSqlValue((int)SqlDataType.Numeric, Language.CSharp, TypeReplacementFormat.fmtDbType));
 	}
 
 	[Fact]
