@@ -489,24 +489,6 @@ namespace DbObjer
                     convert = "Convert.ToBoolean";
                     break;
                 case (int)SqlDataType.Decimal:
-                    sqlDbType = SqlDbType.Decimal;
-                    if (lang != Language.CSharp)
-                    {
-                        frameworkTypeKeyword = "Decimal";
-                    }
-                    else
-                    {
-                        frameworkTypeKeyword = "decimal";
-                    }
-                    frameworkTypeDescriptor = "Decimal";
-                    frameworkTypeLongName = "System.Decimal";
-                    dbType = DbType.Decimal;
-                    frameworkType = "Decimal";
-                    convert = "Convert.ToDecimal";
-                    initValue = "0";
-                    emptyValue = "0";
-                    dbnullValue = "Decimal.MinValue";
-                    break;
                 case (int)SqlDataType.Numeric:
                     sqlDbType = SqlDbType.Decimal;
                     if (lang != Language.CSharp)
