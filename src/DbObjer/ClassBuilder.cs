@@ -24,7 +24,7 @@ namespace DbObjer
 			_uiNamespace = "Generated.UI";
 			// The raw value defaults to a pair of double quotes. The output form stays null until
 			// the property setter runs.
-			_connString = '"'.ToString() + '"'.ToString();
+			_connString = "\"\"";
 		}
 		public void SetTable(string tableName, string[] fieldNames, int[] fieldTypes, int[] fieldSizes)
 		{
@@ -111,7 +111,7 @@ namespace DbObjer
 				string output = _connString;
 				// Drops one trailing semicolon. Given C:\db.mdf; the output is @"C:\db.mdf".
 				if (output.EndsWith(";")) output = output.Substring(0, output.Length-1);
-				if (!output.StartsWith('"'.ToString())) output =  '"' + output + '"';
+				if (!output.StartsWith("\"")) output =  '"' + output + '"';
 				// The check uses > 0, so a backslash in the first character does not add the
 				// verbatim prefix.
 				if (output.IndexOf("\\") > 0) output = "@" + output;
@@ -170,25 +170,24 @@ namespace DbObjer
 		public string ReplaceFKeys(string source)
 		{
 			Match m;
-			RegexOptions rpt = RegexOptions.IgnoreCase;
+			RegexOptions options = RegexOptions.IgnoreCase;
 			// The first bracketed part after FOREIGNKEYS becomes the per-key template and the
 			// second the separator between keys; the trailing text is always empty. Substring(1,
 			// Length - 2) strips the enclosing angle brackets.
-			Regex r = new Regex(@"<\*FOREIGNKEYS(<[^<>]*>){2}>", rpt);
+			Regex r = new Regex(@"<\*FOREIGNKEYS(<[^<>]*>){2}>", options);
 			m = r.Match(source);
 			while (m != null && m.Success)
 			{
 				string left = source.Substring(0, m.Index);
 				string right = source.Substring(m.Index + m.Length);
-				string s = m.Value;
 
-				string srcSep = m.Groups[1].Captures[0].Value;
+				string srcField = m.Groups[1].Captures[0].Value;
+				srcField = srcField.Substring(1, srcField.Length - 2);
+				string srcSep = m.Groups[1].Captures[1].Value;
 				srcSep = srcSep.Substring(1, srcSep.Length - 2);
-				string srcEnd = m.Groups[1].Captures[1].Value;
-				srcEnd = srcEnd.Substring(1, srcEnd.Length - 2);
 
 				// now replace all those field markers, surrounded by foreignkeys markers
-				string sReplaced = ReplaceFKeys(srcSep, srcEnd, "");
+				string sReplaced = ReplaceFKeys(srcField, srcSep, "");
 
 				source = left + sReplaced + right;
 
@@ -311,17 +310,16 @@ namespace DbObjer
 		public string ReplaceIndexMath(string source, int iField, int iFKField)
 		{
 			Match m;
-			RegexOptions rpt = RegexOptions.IgnoreCase;
+			RegexOptions options = RegexOptions.IgnoreCase;
 			// Matches tokens like [FIELDINDEXMATH,10,2]. Substring(1, Length - 1) drops the
 			// leading comma. For field 3 this gives 10 + 3 * 2 = 16. A non-numeric part makes
 			// Convert.ToInt32 throw.
-			Regex r = new Regex(@"\[FIELDINDEXMATH(,[^\[\]]*){2}\]", rpt);
+			Regex r = new Regex(@"\[FIELDINDEXMATH(,[^\[\]]*){2}\]", options);
 			m = r.Match(source);
 			while (m != null && m.Success)
 			{
 				string left = source.Substring(0, m.Index);
 				string right = source.Substring(m.Index + m.Length);
-				string s = m.Value;
 
 				string srcStart = m.Groups[1].Captures[0].Value;
 				srcStart = srcStart.Substring(1, srcStart.Length - 1);
@@ -343,13 +341,12 @@ namespace DbObjer
 
 			// Same form as above, but scaled by the foreign-key counter. [FKINDEXMATH,0,4] on the
 			// second key gives 0 + 2 * 4 = 8.
-			r = new Regex(@"\[FKINDEXMATH(,[^\[\]]*){2}\]", rpt);
+			r = new Regex(@"\[FKINDEXMATH(,[^\[\]]*){2}\]", options);
 			m = r.Match(source);
 			while (m != null && m.Success)
 			{
 				string left = source.Substring(0, m.Index);
 				string right = source.Substring(m.Index + m.Length);
-				string s = m.Value;
 
 				string srcStart = m.Groups[1].Captures[0].Value;
 				srcStart = srcStart.Substring(1, srcStart.Length - 1);
@@ -373,17 +370,16 @@ namespace DbObjer
 		public string ReplaceFields(string source)
 		{
 			Match m;
-			RegexOptions rpt = RegexOptions.IgnoreCase;
+			RegexOptions options = RegexOptions.IgnoreCase;
 			// The four bracketed parts are includePK, includeFK, the per-field template and the
 			// separator, in that order. The trailing text passed on is always empty.
-			Regex r = new Regex(@"<\*FIELDS(<[^<>]*>){4}>", rpt);
+			Regex r = new Regex(@"<\*FIELDS(<[^<>]*>){4}>", options);
 			m = r.Match(source);
 			while (m != null && m.Success)
 			{
 				bool includePK, includeFK;
 				string left = source.Substring(0, m.Index);
 				string right = source.Substring(m.Index + m.Length);
-				string s = m.Value;
 
 				string includePKstr = m.Groups[1].Captures[0].Value;
 				includePKstr = includePKstr.Substring(1, includePKstr.Length - 2);
@@ -396,13 +392,13 @@ namespace DbObjer
 				try {includeFK = Boolean.Parse(includeFKstr);}
 				catch { includeFK = true;}
 
-				// now get the separator and end fields
-				string srcSep = m.Groups[1].Captures[2].Value;
+				// now get the per-field template and the separator
+				string srcField = m.Groups[1].Captures[2].Value;
+				srcField = srcField.Substring(1, srcField.Length - 2);
+				string srcSep = m.Groups[1].Captures[3].Value;
 				srcSep = srcSep.Substring(1, srcSep.Length - 2);
-				string srcEnd = m.Groups[1].Captures[3].Value;
-				srcEnd = srcEnd.Substring(1, srcEnd.Length - 2);
 
-				string sReplaced = ReplaceFields(srcSep, srcEnd, "", includePK, includeFK);
+				string sReplaced = ReplaceFields(srcField, srcSep, "", includePK, includeFK);
 
 				source = left + sReplaced + right;
 
