@@ -565,22 +565,22 @@ namespace DbObjer
 
 			// Output paths are built by plain string concatenation with file names, so each
 			// directory must end in a backslash.
-			if (txtUIDirectory.Text.Trim().EndsWith("\\") != true)
+			if (!txtUIDirectory.Text.Trim().EndsWith("\\"))
 			{
 				txtUIDirectory.Text += "\\";
 			}
 
-			if (txtBLLDirectory.Text.Trim().EndsWith("\\") != true)
+			if (!txtBLLDirectory.Text.Trim().EndsWith("\\"))
 			{
 				txtBLLDirectory.Text += "\\";
 			}
 
-			if (txtDALDirectory.Text.Trim().EndsWith("\\") != true)
+			if (!txtDALDirectory.Text.Trim().EndsWith("\\"))
 			{
 				txtDALDirectory.Text += "\\";
 			}
 
-			if (txtTemplatePath.Text.Trim().EndsWith("\\") != true)
+			if (!txtTemplatePath.Text.Trim().EndsWith("\\"))
 			{
 				txtTemplatePath.Text += "\\";
 			}
@@ -609,23 +609,23 @@ namespace DbObjer
 		/// <returns>Data table containing one row for each column in the table</returns>
 		private static DataTable TableInformation( string conString, string table ) 
 		{
-			StringBuilder sBrdr = new StringBuilder();
-			sBrdr.Append("SELECT sysobjects.name AS TableName, ");
-			sBrdr.Append("syscolumns.name AS ColumnName, ");
-			sBrdr.Append("syscolumns.colid AS ColumnSequence, ");
-			sBrdr.Append("syscolumns.xtype AS DataType, ");
-			sBrdr.Append("syscolumns.length AS Length ");
-			sBrdr.Append("FROM sysobjects INNER JOIN syscolumns ON "); 
-			sBrdr.Append("sysobjects.id = syscolumns.id ");
-			sBrdr.Append("WHERE (sysobjects.name = @table) AND ");
-			sBrdr.Append("(sysobjects.xtype = 'U') AND "); 
-			sBrdr.Append("(sysobjects.name <> N'dtproperties') ");
+			StringBuilder sbSQL = new StringBuilder();
+			sbSQL.Append("SELECT sysobjects.name AS TableName, ");
+			sbSQL.Append("syscolumns.name AS ColumnName, ");
+			sbSQL.Append("syscolumns.colid AS ColumnSequence, ");
+			sbSQL.Append("syscolumns.xtype AS DataType, ");
+			sbSQL.Append("syscolumns.length AS Length ");
+			sbSQL.Append("FROM sysobjects INNER JOIN syscolumns ON "); 
+			sbSQL.Append("sysobjects.id = syscolumns.id ");
+			sbSQL.Append("WHERE (sysobjects.name = @table) AND ");
+			sbSQL.Append("(sysobjects.xtype = 'U') AND "); 
+			sbSQL.Append("(sysobjects.name <> N'dtproperties') ");
 			// Rows are ordered by colid, which the callers rely on to keep column order and find
 			// the first column.
-			sBrdr.Append("ORDER BY sysobjects.name, syscolumns.colid");
+			sbSQL.Append("ORDER BY sysobjects.name, syscolumns.colid");
 
 			SqlConnection con = new SqlConnection( conString );
-			SqlCommand cmd = new SqlCommand( sBrdr.ToString(), con );
+			SqlCommand cmd = new SqlCommand( sbSQL.ToString(), con );
 			// The table name is sent as a parameter, not spliced into the SQL text. A null name is
 			// sent as an empty string, which matches no table.
 			cmd.Parameters.AddWithValue( "@table", table ?? string.Empty );
@@ -671,7 +671,7 @@ namespace DbObjer
 			// column "CustomerID" becomes "Customer" and matches a table whose first column is
 			// "CustomerID". A containment match also counts, so "OldCustomer" matches "Customer",
 			// and an empty stripped key matches anything.
-			string sColumn = System.Text.RegularExpressions.Regex.Replace(fkName, fkRegex, "");
+			string sColumn = Regex.Replace(fkName, fkRegex, "");
 			for( int i = 0; i < tableNames.Length; i++ )
 			{
 				DataTable td = TableInformation(conString, tableNames[i]);
@@ -681,10 +681,10 @@ namespace DbObjer
 				string pk = dr["ColumnName"].ToString();
 					
 				//remove the prefix used to designate a pk
-				string c = System.Text.RegularExpressions.Regex.Replace(pk,fkRegex, "");
+				string c = Regex.Replace(pk,fkRegex, "");
 	
 				//If the columnname matches the table then we've found the correct table
-				if((sColumn == c || sColumn.IndexOf(c) >= 0) )
+				if( sColumn == c || sColumn.IndexOf(c) >= 0 )
 				{
 					pkName = pk;
 					return tableNames[i];
@@ -743,7 +743,7 @@ namespace DbObjer
 			
 			// Template folder is checked before any database work, so nothing is queried or
 			// written when the folder is missing.
-			if ( di.Exists != true )
+			if ( !di.Exists )
 			{
 				throw new ApplicationException("Template folder does not exist.");
 			}
@@ -757,7 +757,7 @@ namespace DbObjer
 
 			// The connection string reaches the templates only when the box is checked. Otherwise
 			// the builder keeps whatever value it already had.
-			if ( chkConStr.Checked != false)
+			if ( chkConStr.Checked )
 			{	
 				ob.ConnectionString = txtConString.Text;
 			}
