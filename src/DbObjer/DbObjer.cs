@@ -167,14 +167,12 @@ namespace DbObjer
             try
             {
                 IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForAssembly();
-                Settings temp = new Settings();
+                Settings temp;
                 // using closes the file also when a damaged file makes Deserialize throw.
                 using (IsolatedStorageFileStream isoFileStream = new IsolatedStorageFileStream("DbObjerSettings.xml", FileMode.Open, FileAccess.Read, isoFile))
                 {
                     SoapFormatter soapFormatter = new SoapFormatter();
-                    // The freshly constructed instance is discarded here; only the deserialized
-                    // object is kept.
-                    temp = (Settings)(soapFormatter.Deserialize(isoFileStream));
+                    temp = (Settings)soapFormatter.Deserialize(isoFileStream);
                 }
 
                 // Global is replaced only after deserialization has fully succeeded, so a partial
@@ -684,7 +682,7 @@ namespace DbObjer
                     return emptyValue;
                 case TypeReplacementFormat.fmtDbNullValue:
                     return dbnullValue;
-                    case TypeReplacementFormat.fmtFrameworkTypeDescriptor:
+                case TypeReplacementFormat.fmtFrameworkTypeDescriptor:
                     return frameworkTypeDescriptor;
                 case TypeReplacementFormat.fmtFrameworkTypeKeyword:
                     return frameworkTypeKeyword;
